@@ -44,8 +44,8 @@ namespace KBpPmefeBD
         string g_valueB;
         /// <summary>
         /// Rebuilds the channel from the stored endpoint values and logs in again; Set_Appserver
-        /// must run first so the replay login uses the new channel. A login result of 1 is treated
-        /// as failure and its error text is raised to the caller.
+        /// must run first so the replay login uses the new channel. A login result of 0 is failure
+        /// and its error text is raised to the caller.
         /// </summary>
         private void InicializaServer()
         {
@@ -54,9 +54,9 @@ namespace KBpPmefeBD
             // has to run on the fresh channel the retried call will use.
             Set_Appserver(g_valueA, g_valueB);
             // ProgramLogin swallows communication and timeout errors and returns 0, so a server
-            // that is still unreachable gets past this check and the retry below throws instead.
+            // that is still unreachable fails this check too, with the error text.
             int res = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
-            if (res == 1)
+            if (res == 0)
                 throw new COMException(g_Txterror);
         }
 

@@ -236,5 +236,28 @@ namespace Tests
             Assert.Equal("", client.AS_DataRequest("pNull", DBNull.Value));
             Assert.Contains("AS_DataRequest(\"pNull\", {\"\"})", printed.ToString());
         }
+
+        [Fact]
+        public void RetriedCalls_LogInAgainAfterTheServerRestarts()
+        {
+            Login();
+            RestartServer();
+            // The stand-in answers only a session that has logged in, so an answer shows the replay.
+            int recsOut;
+            object ownerData = null, parameters = DBNull.Value, dataOut;
+            string error;
+            Assert.Equal("", client.AS_GetRecords("pRestart", -1, out recsOut, 0, "", ref parameters, ref ownerData));
+            RestartServer();
+            Assert.Equal(1, client.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
+            RestartServer();
+            Assert.Throws<COMException>(() => client.Generic(new object[] { "a" }, out dataOut));
+        }
+
+        void RestartServer()
+        {
+            host.Close();
+            host = AppServer.Program.CreateHost(port);
+            host.Open();
+        }
     }
 }
