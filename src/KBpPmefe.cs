@@ -62,13 +62,15 @@ namespace KBpPmefeBD
 
         /// <summary>
         /// Stores the two endpoint values so a reconnect can reuse them, then replaces the current
-        /// channel without closing the old one.
+        /// channel, aborting the old one.
         /// </summary>
         public void Set_Appserver(String valueA, String valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
             ServiceWrapper<CmD.IKBpPmefeWCF> prueba = new ServiceWrapper<CmD.IKBpPmefeWCF>(valueA, valueB);
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = prueba.Channel;
         }
 
