@@ -2,8 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using KactusDiscovery;
-
-using CmD = KBpPmefeBD.ServiceReference;
+using KBpPmefeBD.ServiceReference;
 
 
 namespace KBpPmefeBD
@@ -32,7 +31,7 @@ namespace KBpPmefeBD
         /// Null until Set_Appserver runs, so every call before it fails with a null reference and
         /// is reported through the generic catch.
         /// </summary>
-        CmD.IKBpPmefeWCF com;
+        IKBpPmefeWCF com;
         /// <summary>
         /// Saved by ProgramLogin so InicializaServer can log in again with the same input after the
         /// channel is rebuilt.
@@ -68,7 +67,7 @@ namespace KBpPmefeBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            ServiceWrapper<CmD.IKBpPmefeWCF> prueba = new ServiceWrapper<CmD.IKBpPmefeWCF>(valueA, valueB);
+            ServiceWrapper<IKBpPmefeWCF> prueba = new ServiceWrapper<IKBpPmefeWCF>(valueA, valueB);
             if (com != null)
                 ((IClientChannel)com).Abort();
             com = prueba.Channel;
