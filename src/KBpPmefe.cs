@@ -67,10 +67,10 @@ namespace KBpPmefeBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            ServiceWrapper<IKBpPmefeWCF> prueba = new ServiceWrapper<IKBpPmefeWCF>(valueA, valueB);
+            ServiceWrapper<IKBpPmefeWCF> wrapper = new ServiceWrapper<IKBpPmefeWCF>(valueA, valueB);
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = prueba.Channel;
+            com = wrapper.Channel;
         }
 
 
