@@ -54,8 +54,7 @@ namespace KBpPmefeBD
             Set_Appserver(g_valueA, g_valueB);
             // ProgramLogin swallows communication and timeout errors and returns 0, so a server
             // that is still unreachable fails this check too, with the error text.
-            int res = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
-            if (res == 0)
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 0)
                 throw new COMException(g_Txterror);
         }
 
@@ -353,9 +352,8 @@ namespace KBpPmefeBD
                 g_data_in = p_data_in;
                 // A non-array input throws InvalidCastException, which the last catch turns into a
                 // COMException with the message alone.
-                object[] entrada = (object[])p_data_in;
                 object[] salida;
-                int retorno = com.ProgramLogin(entrada, out salida, out p_txtError);
+                int retorno = com.ProgramLogin((object[])p_data_in, out salida, out p_txtError);
                 p_data_out = salida;
                 return retorno;
             }
@@ -484,9 +482,8 @@ namespace KBpPmefeBD
         {
             try
             {
-                object[] objK = ((object[])pArrPrograma);
                 object[] dataOUT;
-                com.BuscarPathProgramaArreglo(objK, pStParams, pStTipUsua, pStCodUsua, out dataOUT);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out dataOUT);
                 pDataOUT = dataOUT;
             }
             catch (FaultException fault)
@@ -510,9 +507,7 @@ namespace KBpPmefeBD
         {
             try
             {
-                object[] objK = ((object[])pDataIN);
-                int retorno = com.GenerarRMT(objK);
-                return retorno;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException fault)
             {
@@ -535,8 +530,7 @@ namespace KBpPmefeBD
         {
             try
             {
-                object[] objK = ((object[])pDataIN);
-                com.AsignaEmpresa(objK);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException fault)
             {
@@ -567,9 +561,8 @@ namespace KBpPmefeBD
         {
             try
             {
-                object[] objK = ((object[])pDataIN);
                 object[] dataOUT;
-                int retVal = com.EjecutarSQL(objK, out dataOUT, out pStError);
+                int retVal = com.EjecutarSQL((object[])pDataIN, out dataOUT, out pStError);
                 pDataOUT = dataOUT;
                 return retVal;
             }
@@ -581,18 +574,16 @@ namespace KBpPmefeBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] objK = ((object[])pDataIN);
                 object[] dataOUT;
-                int retVal = com.EjecutarSQL(objK, out dataOUT, out pStError);
+                int retVal = com.EjecutarSQL((object[])pDataIN, out dataOUT, out pStError);
                 pDataOUT = dataOUT;
                 return retVal;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object[] objK = ((object[])pDataIN);
                 object[] dataOUT;
-                int retVal = com.EjecutarSQL(objK, out dataOUT, out pStError);
+                int retVal = com.EjecutarSQL((object[])pDataIN, out dataOUT, out pStError);
                 pDataOUT = dataOUT;
                 return retVal;
             }
