@@ -22,7 +22,7 @@ namespace KBpPmefeBD
         /// Shown to the COM caller in place of the service text when a timeout or lost channel is
         /// reported without a retry.
         /// </summary>
-        string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        string InactivityMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         public KBpPmefe()
         {
         }
@@ -221,7 +221,7 @@ namespace KBpPmefeBD
 
             catch (TimeoutException err)
             {
-                throw new COMException(err.GetType().FullName + Message);
+                throw new COMException(err.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -246,7 +246,7 @@ namespace KBpPmefeBD
             }
             catch (TimeoutException err)
             {
-                throw new COMException(err.GetType().FullName + Message);
+                throw new COMException(err.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -272,7 +272,7 @@ namespace KBpPmefeBD
             }
             catch (TimeoutException err)
             {
-                throw new COMException(err.GetType().FullName + Message);
+                throw new COMException(err.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -298,7 +298,7 @@ namespace KBpPmefeBD
             }
             catch (TimeoutException err)
             {
-                throw new COMException(err.GetType().FullName + Message);
+                throw new COMException(err.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -329,7 +329,7 @@ namespace KBpPmefeBD
 
             catch (TimeoutException err)
             {
-                throw new COMException(err.GetType().FullName + Message);
+                throw new COMException(err.GetType().FullName + InactivityMessage);
             }
 
             catch (Exception ex)
@@ -408,11 +408,11 @@ namespace KBpPmefeBD
             }
             catch (CommunicationException cof)
             {
-                throw new COMException(cof.GetType().FullName + Message);
+                throw new COMException(cof.GetType().FullName + InactivityMessage);
             }
             catch (TimeoutException err)
             {
-                throw new COMException(err.GetType().FullName + Message);
+                throw new COMException(err.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -436,11 +436,11 @@ namespace KBpPmefeBD
 
             catch (CommunicationException cof)
             {
-                throw new COMException(cof.GetType().FullName + "  " + Message);
+                throw new COMException(cof.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException err)
             {
-                throw new COMException(err.GetType().FullName + "  " + Message);
+                throw new COMException(err.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -460,11 +460,11 @@ namespace KBpPmefeBD
 
             catch (CommunicationException cof)
             {
-                throw new COMException(cof.GetType().FullName + "  " + Message);
+                throw new COMException(cof.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException err)
             {
-                throw new COMException(err.GetType().FullName + "  " + Message);
+                throw new COMException(err.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -492,11 +492,11 @@ namespace KBpPmefeBD
             }
             catch (CommunicationException cof)
             {
-                throw new COMException(cof.GetType().FullName + "  " + Message);
+                throw new COMException(cof.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException err)
             {
-                throw new COMException(err.GetType().FullName + "  " + Message);
+                throw new COMException(err.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -515,11 +515,11 @@ namespace KBpPmefeBD
             }
             catch (CommunicationException cof)
             {
-                throw new COMException(cof.GetType().FullName + "  " + Message);
+                throw new COMException(cof.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException err)
             {
-                throw new COMException(err.GetType().FullName + "  " + Message);
+                throw new COMException(err.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -538,11 +538,11 @@ namespace KBpPmefeBD
             }
             catch (CommunicationException cof)
             {
-                throw new COMException(cof.GetType().FullName + "  " + Message);
+                throw new COMException(cof.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException err)
             {
-                throw new COMException(err.GetType().FullName + "  " + Message);
+                throw new COMException(err.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
